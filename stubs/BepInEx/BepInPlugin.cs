@@ -1,0 +1,17 @@
+// Stand-in for BepInEx's BepInPlugin attribute: the plugin's GUID, name and version.
+using System;
+
+namespace BepInEx {
+    [AttributeUsage(AttributeTargets.Class)]
+    public class BepInPlugin : Attribute {
+        public string GUID { get; }
+        public string Name { get; }
+        public string Version { get; }
+
+        public BepInPlugin(string GUID, string Name, string Version) {
+            this.GUID = GUID;
+            this.Name = Name;
+            this.Version = Version;
+        }
+    }
+}
