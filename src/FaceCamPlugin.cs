@@ -79,7 +79,8 @@ namespace FaceCam {
         }
         private Threat current;
         private bool hasThreat;
-        private Quaternion aimRotation;
+        // Identity until the first aim: the all-zero default is no rotation at all.
+        private Quaternion aimRotation = Quaternion.identity;
         private bool aimInitialized;
         private Vector2 shakeOffset;
 
