@@ -358,10 +358,10 @@ namespace FaceCam {
 
         void EnsureCamera(Camera playerCam) {
             // Render texture. Rebuilt when the configured resolution changes.
-            int side = Mathf.Max(1, resolutionScale.Value);
+            int divisor = Mathf.Max(1, resolutionScale.Value);
             // For example, on a 1080-pixel-high screen with Size 0.28, SidePixels gives 302.4.
             // With ResolutionScale 2 that becomes 151. The result is never below 16.
-            int res = Mathf.Max(16, Mathf.RoundToInt(SidePixels() / side));
+            int res = Mathf.Max(16, Mathf.RoundToInt(SidePixels() / divisor));
             // Only the width is compared. The texture is square, so any change in screen height,
             // Size or ResolutionScale rebuilds it.
             if (rt == null || rt.width != res) {
