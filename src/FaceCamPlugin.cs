@@ -242,12 +242,12 @@ namespace FaceCam {
                 // The counter advances only for non-primary faces that are active, so the numbers
                 // skip no one. If the isPrimary field could not be resolved, every face is
                 // numbered from #2.
-                int overflow = 2; // "Face" plus #2, #3...
+                int nextFaceNumber = 2; // "Face" plus #2, #3...
                 for (int i = 0; i < faces.Count; i++) {
                     DEN_Face face = faces[i];
                     if (face == null || !face.isActiveAndEnabled) continue;
                     bool primary = FaceIsPrimary != null && (bool)FaceIsPrimary.GetValue(face);
-                    Consider(primary ? "Face" : $"Face #{overflow++}", face.transform.position);
+                    Consider(primary ? "Face" : $"Face #{nextFaceNumber++}", face.transform.position);
                 }
             }
 
