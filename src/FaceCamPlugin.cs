@@ -530,11 +530,11 @@ namespace FaceCam {
 
         void LayoutHud() {
             // Pixel sizes are divided by the canvas scale factor so they read in screen pixels.
-            float k = hudCanvas.scaleFactor > 0f ? hudCanvas.scaleFactor : 1f;
+            float scale = hudCanvas.scaleFactor > 0f ? hudCanvas.scaleFactor : 1f;
 
-            float side = SidePixels() / k;
-            float edge = margin.Value / k;
-            float thickness = borderThickness.Value / k;
+            float side = SidePixels() / scale;
+            float edge = margin.Value / scale;
+            float thickness = borderThickness.Value / scale;
 
             bool left = corner.Value == Corner.BottomLeft || corner.Value == Corner.TopLeft;
             bool bottom = corner.Value == Corner.BottomLeft || corner.Value == Corner.BottomRight;
@@ -548,7 +548,7 @@ namespace FaceCam {
             hudRoot.sizeDelta = new Vector2(side + 2f * thickness, side + 2f * thickness);
             // The anchor and pivot sit on the chosen corner, so the margin is negated on the right
             // and top edges to move the panel inward.
-            hudRoot.anchoredPosition = new Vector2(left ? edge : -edge, bottom ? edge : -edge) + shakeOffset / k;
+            hudRoot.anchoredPosition = new Vector2(left ? edge : -edge, bottom ? edge : -edge) + shakeOffset / scale;
 
             border.color = borderColor.Value;
             Stretch(feed.rectTransform, thickness);
